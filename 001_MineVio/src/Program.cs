@@ -1,6 +1,5 @@
 using MineVio.Infrastructure.Helpers;
 using MineVio.Infrastructure.Interfaces;
-using MineVio.ServiceInterface.BLL;
 using System;
 using System.Windows.Forms;
 using Unity;

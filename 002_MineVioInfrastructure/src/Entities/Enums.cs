@@ -1,52 +1,39 @@
-#region Usings
-
-using System;
-
-#endregion
-
-namespace MineVio.Infrastructure.Entities
+namespace MineVio.Infrastructure.Entities.Enums
 {
     /// <summary>
-    ///     A class containing Various Enum definition to be used by the application
+    ///     Mode for upgrade service
     /// </summary>
-    [Serializable]
-    public class Enums
+    public enum UpgradeMode
     {
         /// <summary>
-        ///     Mode for upgrade service
+        ///     Auto upgrade mode for the upgrade service
         /// </summary>
-        public enum UpgradeMode
-        {
-            /// <summary>
-            ///     Auto upgrade mode for the upgrade service
-            /// </summary>
-            AUTO = 1,
-
-            /// <summary>
-            ///     Manual mode for the upgrade service. User will be notified of new upgrades.
-            /// </summary>
-            MANUAL = 2
-        }
+        Auto = 1,
 
         /// <summary>
-        ///     Status of Java Web Start Service
+        ///     Manual mode for the upgrade service. User will be notified of new upgrades.
         /// </summary>
-        public enum ServiceStatus
-        {
-            /// <summary>
-            ///     An indication that the service state is running
-            /// </summary>
-            STARTED,
+        Manual = 2
+    }
 
-            /// <summary>
-            ///     Service stopped with the give explicit call
-            /// </summary>
-            STOPPEDWITHCALLER,
+    /// <summary>
+    ///     Status of Java Web Start Service, as read from the sockets on its port
+    /// </summary>
+    public enum ServiceStatus
+    {
+        /// <summary>
+        ///     The service listens on its port
+        /// </summary>
+        Alive,
 
-            /// <summary>
-            ///     Service stopped without any explicit call
-            /// </summary>
-            STOPPED
-        }
+        /// <summary>
+        ///     The port is still in use by a connection, but nothing listens on it
+        /// </summary>
+        PortReleased,
+
+        /// <summary>
+        ///     Nothing uses the port
+        /// </summary>
+        NotStarted
     }
 }
