@@ -104,7 +104,7 @@ namespace MineVio.Infrastructure.Helpers
                 if (client.State == WebSocketState.Open)
                 {
                     var outputBuffer = new ArraySegment<byte>(Encoding.UTF8.GetBytes(msg));
-                    client.SendAsync(outputBuffer, WebSocketMessageType.Text, true, CancellationToken.None);
+                    client.SendAsync(outputBuffer, WebSocketMessageType.Text, true, CancellationToken.None).Wait();
                 }
             }
             
