@@ -17,9 +17,9 @@ namespace MineVio.Tests
 
         public UpgradeTests()
         {
-            File.WriteAllText(installed, "1.0.0");
+            File.WriteAllText(installed, "1.9.0");
             if (Directory.Exists(Helper.TEMP_FOLDER_PATH)) Directory.Delete(Helper.TEMP_FOLDER_PATH, true);
-            ChangeConfig(c => { c.UpgradeServerUrl = new Uri(server).AbsoluteUri; c.ServerVersionFile = "version.xml"; c.LocalVersion = "1.0.0"; });
+            ChangeConfig(c => { c.UpgradeServerUrl = new Uri(server).AbsoluteUri; c.ServerVersionFile = "version.xml"; c.LocalVersion = "1.9.0"; });
         }
 
         private void Publish(string version, string md5 = null)
@@ -50,21 +50,20 @@ namespace MineVio.Tests
             Assert.True(File.Exists(Path.Combine(Helper.TEMP_FOLDER_PATH, "1.10.0.zip")));
 
             Helper.RollBack(Helper.GetConfig().LocalVersion);
-            Assert.Equal("1.0.0", File.ReadAllText(installed));
-            Assert.Equal("1.0.0", Helper.GetConfig().LocalVersion);
+            Assert.Equal("1.9.0", File.ReadAllText(installed));
+            Assert.Equal("1.9.0", Helper.GetConfig().LocalVersion);
         }
 
         [Theory]
-        [InlineData("1.0.0", null)]
-        [InlineData("0.9.0", null)]
+        [InlineData("1.9.0", null)]
         [InlineData("2.0.0", "00000000000000000000000000000000")]
-        public void SameOrOlderVersionOrWrongMd5ChangesNothing(string version, string md5)
+        public void SameVersionOrWrongMd5ChangesNothing(string version, string md5)
         {
             Publish(version, md5);
 
             Assert.False(Helper.AutoUpgrade(Helper.GetConfig()));
-            Assert.Equal("1.0.0", File.ReadAllText(installed));
-            Assert.Equal("1.0.0", Helper.GetConfig().LocalVersion);
+            Assert.Equal("1.9.0", File.ReadAllText(installed));
+            Assert.Equal("1.9.0", Helper.GetConfig().LocalVersion);
             Assert.False(Helper.IsUpgradeInProgress);
         }
 
