@@ -266,10 +266,11 @@ namespace MineVio.Infrastructure.Helpers
         {
             try
             {
-                var store = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
-                store.Open(OpenFlags.ReadWrite);
-                store.Add(new X509Certificate2(path));
-                store.Close();
+                using (var store = new X509Store(StoreName.Root, StoreLocation.LocalMachine))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    store.Add(new X509Certificate2(path));
+                }
                 logger.Info("success to install certificate " + path);
                 return true;
             }
