@@ -34,6 +34,10 @@ namespace MineVio.Tests
             Assert.Equal(9, saved.CheckJavaServiceStatusInterval);
             Assert.Equal(UpgradeMode.Manual, saved.UpgradeMode);
             Assert.Contains("\"UpgradeMode\":2", File.ReadAllText(Helper.CONFIG_PATH).Replace(" ", ""));
+
+            File.Delete(Helper.CONFIG_PATH);
+            bll.SaveConfig(config);
+            Assert.Equal(9, Helper.GetConfig().CheckJavaServiceStatusInterval);
         }
 
         [Fact]
@@ -86,6 +90,11 @@ namespace MineVio.Tests
                                        .SetValue(job, DateTime.Now.AddMinutes(-1));
             job.Run(ReadConfig(), DateTime.Now);
             Assert.Equal(ServiceStatus.Alive, JavaService.GetServiceStatus(Port));
+
+            // one exit message, sent before the socket is disposed, stops it; SSL 3.0 stays off
+            WebSocketHelper.SendWSSMessage(WebSocketHelper.GetLocalWSSUrl(Port), "{\"method\":\"exit\"}");
+            Assert.True(WaitFor(() => JavaService.GetServiceStatus(Port) != ServiceStatus.Alive));
+            Assert.False(ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Ssl3));
         }
 
         [Fact]

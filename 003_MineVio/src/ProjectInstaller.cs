@@ -93,7 +93,7 @@ namespace MineVio
             {
                 try
                 {
-                    UACHelper.GrantPaermissionToUserGroupOnFolder(Helper.ServiceLocation, STR_USERS, FileSystemRights.FullControl);
+                    UACHelper.GrantPaermissionToUserGroupOnFolder(Helper.ServiceLocation, STR_USERS, FileSystemRights.ReadAndExecute);
                     logger.Info("Success to grant permission for user group: " + STR_USERS);
                 }
                 catch (Exception ex)

@@ -78,8 +78,7 @@ namespace MineVio.Infrastructure.Helpers
         {
             var theWebSocket = new ClientWebSocket { Options = { Proxy = null } };
             ServicePointManager.ServerCertificateValidationCallback = ValidateServerCertificate;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 |
-                                                   SecurityProtocolType.Tls |
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls |
                                                    SecurityProtocolType.Tls11 |
                                                    SecurityProtocolType.Tls12;
 

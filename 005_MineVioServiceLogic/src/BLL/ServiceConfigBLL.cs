@@ -40,8 +40,9 @@ namespace MineVio.ServiceLogic.BLL
 
             lock (SyncRoot)
             {
-                // GetConfig can return null, and then this call throws.
-                if (GetConfig().CompareTo(newConfig) != 0)
+                // GetConfig returns null when there is no config file yet or it does not parse.
+                var current = GetConfig();
+                if (current == null || current.CompareTo(newConfig) != 0)
                 {
                     Helper.SaveJSON(newConfig, Helper.CONFIG_PATH);
                 }
