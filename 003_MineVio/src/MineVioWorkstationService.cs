@@ -5,6 +5,7 @@ using MineVio.Infrastructure.Interfaces;
 using MineVio.ServiceInterface;
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.ServiceProcess;
 using System.Timers;
 
@@ -68,7 +69,7 @@ namespace MineVio
             }
 
             // auto upgrade
-            if (config.UpgradeMode == UpgradeMode.Auto && now.ToString("HH:mm") == config.AutoUpgradeTime)
+            if (config.UpgradeMode == UpgradeMode.Auto && now.ToString("HH:mm", CultureInfo.InvariantCulture) == config.AutoUpgradeTime)
             {
                 logger.Info("execute upgrade as schedule at " + config.AutoUpgradeTime);
 

@@ -52,12 +52,18 @@ namespace MineVio
                     var config= configBLL.GetConfig();
                     foreach (var job in jobs)
                     {
-                        // Each job runs on its own task and is not awaited, so exceptions thrown
-                        // inside a job never reach the catch below; only setup failures are logged
-                        // there.
+                        // Each job runs on its own task and is not awaited, so a job's failure is
+                        // logged on that task; the catch below logs only setup failures.
                         System.Threading.Tasks.Task.Factory.StartNew(() =>
                         {
-                            job.Run(config, now);
+                            try
+                            {
+                                job.Run(config, now);
+                            }
+                            catch (Exception ex)
+                            {
+                                log.Error("Fail to execute job " + job.GetType().Name, ex);
+                            }
                         });
                     }
                 }

@@ -35,9 +35,7 @@ namespace MineVio.Infrastructure.LoggerWrappers
 
         public void Debug(object message, Exception exception)
         {
-            // Calling ToString on the message throws when it is null, unlike the one-argument
-            // overloads, which skip a null message.
-            LogIt(message.ToString(), exception);
+            LogIt(message, exception);
         }
 
         public void DebugFormat(string format, params object[] args)
@@ -52,7 +50,7 @@ namespace MineVio.Infrastructure.LoggerWrappers
 
         public void Error(object message, Exception exception)
         {
-            LogIt(message.ToString(), exception);
+            LogIt(message, exception);
         }
 
         public void ErrorFormat(string format, params object[] args)
@@ -67,7 +65,7 @@ namespace MineVio.Infrastructure.LoggerWrappers
 
         public void Info(object message, Exception exception)
         {
-            LogIt(message.ToString(), exception);
+            LogIt(message, exception);
         }
 
         public void InfoFormat(string format, params object[] args)
@@ -82,7 +80,7 @@ namespace MineVio.Infrastructure.LoggerWrappers
 
         public void Fatal(object message, Exception exception)
         {
-            LogIt(message.ToString(), exception);
+            LogIt(message, exception);
             
         }
 
@@ -98,7 +96,7 @@ namespace MineVio.Infrastructure.LoggerWrappers
 
         public void Warn(object message, Exception exception)
         {
-            LogIt(message.ToString(), exception);
+            LogIt(message, exception);
         }
 
         public void WarnFormat(string format, params object[] args)
