@@ -40,7 +40,7 @@ namespace MineVio.ServiceLogic.BLL
 
             lock (SyncRoot)
             {
-                // GetConfig returns null when there is no config file yet or it does not parse.
+                // GetConfig returns null when there is no config file yet.
                 var current = GetConfig();
                 if (current == null || current.CompareTo(newConfig) != 0)
                 {
