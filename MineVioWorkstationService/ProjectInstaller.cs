@@ -93,7 +93,7 @@ namespace MineVio
             {
                 try
                 {
-                    UACHelper.GrantPaermissionToUserGroupOnFolder(Helper.ServiceLocation, STR_USERS, FileSystemRights.ReadAndExecute);
+                    UACHelper.GrantPermissionToUserGroupOnFolder(Helper.ServiceLocation, STR_USERS, FileSystemRights.ReadAndExecute);
                     logger.Info("Success to grant permission for user group: " + STR_USERS);
                 }
                 catch (Exception ex)
@@ -123,7 +123,7 @@ namespace MineVio
             {
                 try
                 {
-                    UACHelper.GrantPaermissionToUserGroupOnFolder(Helper.ServiceLocation, STR_WSS, FileSystemRights.FullControl);
+                    UACHelper.GrantPermissionToUserGroupOnFolder(Helper.ServiceLocation, STR_WSS, FileSystemRights.FullControl);
                     logger.Info("Success to grant permission for user group: " + STR_WSS);
                 }
                 catch (Exception ex)

@@ -6,7 +6,7 @@ namespace MineVio.Infrastructure.Entities
     public class UserInfo
     {
         /// <summary>
-        ///     an empty UserAeIfp instance to be used in cases pf failure operation
+        ///     an empty UserInfo instance to be used in cases pf failure operation
         /// </summary>
         public static readonly UserInfo EMPTY = new UserInfo {Name = "", IsAdmin = false};
 

@@ -28,9 +28,9 @@ namespace MineVio.Infrastructure.Helpers
 
         #region Internal Methods
 
-        private static string GetMachinePach(string macheineName)
+        private static string GetMachinePath(string machineName)
         {
-            return "WinNT://" + macheineName;
+            return "WinNT://" + machineName;
         }
 
 
@@ -41,12 +41,12 @@ namespace MineVio.Infrastructure.Helpers
         /// <summary>
         ///     Gets all user groups in current Machine
         /// </summary>
-        /// <param name="macheineName">name of machine</param>
+        /// <param name="machineName">name of machine</param>
         /// <returns> HashSet of UserGroupNames</returns>
-        public static HashSet<string> GetAllUserGroup(string macheineName)
+        public static HashSet<string> GetAllUserGroup(string machineName)
         {
             var ret = new HashSet<string>();
-            using (var ent = new DirectoryEntry(GetMachinePach(macheineName)))
+            using (var ent = new DirectoryEntry(GetMachinePath(machineName)))
             {
                 foreach (DirectoryEntry child in ent.Children)
                 {
@@ -74,11 +74,11 @@ namespace MineVio.Infrastructure.Helpers
         /// </summary>
         /// <param name="userGroupName">Name of the user Group</param>
         /// <param name="desc">Description of meachine</param>
-        /// <param name="macheineName">Machinen Ame</param>
-        public static void AddUserGroup(string userGroupName, string desc, string macheineName)
+        /// <param name="machineName">Machine name</param>
+        public static void AddUserGroup(string userGroupName, string desc, string machineName)
         {
             //create user group
-            using (var ent = new DirectoryEntry(GetMachinePach(macheineName)))
+            using (var ent = new DirectoryEntry(GetMachinePath(machineName)))
             {
                 using (DirectoryEntry newEntry = ent.Children.Add(userGroupName, STR_GROUP))
                 {
@@ -105,9 +105,9 @@ namespace MineVio.Infrastructure.Helpers
         /// <param name="folderPath">Path of the folder where user Group is to be granted</param>
         /// <param name="userGroupName">name of user group in the machine</param>
         /// <param name="rights">rights asked for the group</param>
-        public static void GrantPaermissionToUserGroupOnFolder(string folderPath,
-                                                               string userGroupName,
-                                                               FileSystemRights rights)
+        public static void GrantPermissionToUserGroupOnFolder(string folderPath,
+                                                              string userGroupName,
+                                                              FileSystemRights rights)
         {
             var dirInfo = new DirectoryInfo(folderPath);
             DirectorySecurity dSecurity = dirInfo.GetAccessControl(AccessControlSections.All);
