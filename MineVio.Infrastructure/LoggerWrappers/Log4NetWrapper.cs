@@ -46,95 +46,80 @@ namespace MineVio.Infrastructure.LoggerWrappers
         {
             // GetLogger returns the cached logger for the name, so the per-call lookup is cheap,
             // and any name change takes effect right away.
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Debug(message);
+            log4net.LogManager.GetLogger(name).Debug(message);
         }
 
         public void Debug(object message, Exception exception)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Debug(message, exception);
+            log4net.LogManager.GetLogger(name).Debug(message, exception);
         }
 
         public void DebugFormat(string format, params object[] args)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
             // Formatting is left to log4net, which renders the message only when the level is
             // enabled.
-            logWrapper.DebugFormat(format, args);
+            log4net.LogManager.GetLogger(name).DebugFormat(format, args);
         }
 
         public void Error(object message)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Error(message);
+            log4net.LogManager.GetLogger(name).Error(message);
         }
 
         public void Error(object message, Exception exception)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Error(message, exception);
+            log4net.LogManager.GetLogger(name).Error(message, exception);
         }
 
         public void ErrorFormat(string format, params object[] args)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.ErrorFormat(format, args);
+            log4net.LogManager.GetLogger(name).ErrorFormat(format, args);
         }
 
         public void Info(object message)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Info(message);
+            log4net.LogManager.GetLogger(name).Info(message);
         }
 
         public void Info(object message, Exception exception)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Info(message, exception);
+            log4net.LogManager.GetLogger(name).Info(message, exception);
         }
 
         public void InfoFormat(string format, params object[] args)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.InfoFormat(format, args);
+            log4net.LogManager.GetLogger(name).InfoFormat(format, args);
         }
 
         public void Fatal(object message)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Fatal(message);
+            log4net.LogManager.GetLogger(name).Fatal(message);
         }
 
         public void Fatal(object message, Exception exception)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Fatal(message, exception);
+            log4net.LogManager.GetLogger(name).Fatal(message, exception);
         }
 
         public void FatalFormat(string format, params object[] args)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.FatalFormat(format, args);
+            log4net.LogManager.GetLogger(name).FatalFormat(format, args);
         }
 
         public void Warn(object message)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Warn(message);
+            log4net.LogManager.GetLogger(name).Warn(message);
 
         }
 
         public void Warn(object message, Exception exception)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.Warn(message, exception);
+            log4net.LogManager.GetLogger(name).Warn(message, exception);
         }
 
         public void WarnFormat(string format, params object[] args)
         {
-            log4net.ILog logWrapper = log4net.LogManager.GetLogger(name);
-            logWrapper.WarnFormat(format, args);
+            log4net.LogManager.GetLogger(name).WarnFormat(format, args);
         }
     }
 }
