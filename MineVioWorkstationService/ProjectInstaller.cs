@@ -23,7 +23,7 @@ namespace MineVio
         private ServiceInstaller serviceInstaller1;
 
         // HACK: File will be deleted when uninstall is finished. This is a workaround.
-        private static ILogWrapper logger = Helper.GetLogger(Helper.LoggerType.File, System.IO.Path.Combine(Helper.InstallLocation, "install.log"));
+        private static ILogWrapper logger = Helper.GetLogger(Helper.LoggerType.File, Path.Combine(Helper.InstallLocation, "install.log"));
         public ProjectInstaller()
         {
             InitializeComponent();
@@ -73,7 +73,7 @@ namespace MineVio
         {
             logger.Info("****** Handle UAC begin");
 
-            var userGroups = default(HashSet<string>);
+            HashSet<string> userGroups;
             try
             {
                 userGroups = UACHelper.GetAllUserGroupLocal();
@@ -313,7 +313,7 @@ namespace MineVio
 
             // SCT-594 [Installation] Configure Proxy Settings in config.json
             // old customer who each time reinstall product
-            if (File.Exists(Path.Combine(Helper.InstallLocation, "config.json")))
+            if (File.Exists(Helper.CONFIG_PATH))
             {
                 logger.Info("config.json exists.");
 

@@ -84,7 +84,7 @@ namespace MineVio.Infrastructure.Helpers
 
 
             X509Certificate2 cert =
-                new X509Certificate2(Path.Combine(Helpers.Helper.ServiceLocation,Helpers.Helper.CERT_FILE_NAME));
+                new X509Certificate2(Path.Combine(Helper.ServiceLocation,Helper.CERT_FILE_NAME));
             theWebSocket.Options.ClientCertificates.Add(cert);
             return theWebSocket;
         }

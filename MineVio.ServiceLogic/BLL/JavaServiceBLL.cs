@@ -31,7 +31,7 @@ namespace MineVio.ServiceLogic.BLL
             this.configBLL = configBLL;
         }
 
-        public MineVio.Infrastructure.Entities.Enums.ServiceStatus GetServiceStatus(int port)
+        public ServiceStatus GetServiceStatus(int port)
         {
             ILogWrapper logger = Helper.GetLogger(this.GetType(), "GetServiceStatus");
             logger.DebugFormat("port: {0}", port);
@@ -167,8 +167,7 @@ namespace MineVio.ServiceLogic.BLL
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("port", GetPort(port).ToString());
             string result = Helper.ExecuteSyncBatFile(Helper.BAT_PATH_STOP, parameters);
-            bool compile = Regex.IsMatch(result, @"SUCCESS: The process with PID \d+ has been terminated.");
-            return compile;
+            return Regex.IsMatch(result, @"SUCCESS: The process with PID \d+ has been terminated.");
         }
 
         /// <summary>

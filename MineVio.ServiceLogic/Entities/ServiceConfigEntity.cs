@@ -11,7 +11,7 @@ namespace MineVio.ServiceLogic.Entities
     /// </summary>
     [Serializable]
     [DataContract]
-    public class ServiceConfigEntity : System.ICloneable, IComparable<ServiceConfigEntity>
+    public class ServiceConfigEntity : ICloneable, IComparable<ServiceConfigEntity>
     {
         [DataMember]
         public string UpgradeServerUrl { get; set; }

@@ -24,7 +24,7 @@ namespace MineVio.ServiceLogic.Jobs
             // This needs a Run call during the minute Sunday 02:00. If it is called more than once
             // in that minute, the cleanup runs more than once. If no call lands in that minute,
             // the week is skipped.
-            if ((int)now.DayOfWeek == 0 && now.ToString("HH:mm", CultureInfo.InvariantCulture) == "02:00")
+            if (now.DayOfWeek == DayOfWeek.Sunday && now.ToString("HH:mm", CultureInfo.InvariantCulture) == "02:00")
             {
                 logger.InfoFormat("It is time {0} to clean the temp folder", now);
 
