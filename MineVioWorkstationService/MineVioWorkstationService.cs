@@ -113,11 +113,11 @@ namespace MineVio
 
         private void AutoUpgrade(ConfigEntity config)
         {
-            var outputWarning = false;
+            var upgraded = false;
 
             try
             {
-                outputWarning = Helper.AutoUpgrade(config);
+                upgraded = Helper.AutoUpgrade(config);
             }
             catch(Exception ex)
             {
@@ -125,9 +125,9 @@ namespace MineVio
             }
 
             // roll back
-            if (!this.StartService() && outputWarning)
+            if (!this.StartService() && upgraded)
             {
-                config = Helper.GetConfig(); // HACK: need to refresh Secrert version
+                config = Helper.GetConfig(); // HACK: need to refresh LocalVersion
                 try
                 {
                     Helper.RollBack(config.LocalVersion);
